@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace Torritix.DU.ViewModels.Interface
+{
+    public interface IThirdPartyLicensesViewModel : IViewModel, INotifyPropertyChanged
+    {
+        string LicenseText
+        {
+            get;
+        }
+
+    }
+}

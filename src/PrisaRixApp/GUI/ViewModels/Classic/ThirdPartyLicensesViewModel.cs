@@ -1,0 +1,27 @@
+using Torritix.Clarity.MVVM;
+using Torritix.DU.ViewModels.Interface;
+using System.Reflection;
+using System.IO;
+
+
+namespace Torritix.DU.ViewModels
+{
+    public class ThirdPartyLicensesViewModel : ViewModel,
+                                               IThirdPartyLicensesViewModel
+    {
+        public string LicenseText
+        {
+            get
+            {
+                var _assembly = Assembly.GetExecutingAssembly();
+                var resourceNamespace = _assembly.EntryPoint.DeclaringType.Namespace;
+                using (var stream = _assembly
+                         .GetManifestResourceStream($"{resourceNamespace}.Resources.TextFiles.ThirdPartyLicenses.txt"))
+                using (var reader = new StreamReader(stream))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+    }
+}
