@@ -14,14 +14,13 @@ namespace Torritix.DU.ViewModels {
     using Asimov.Update;
     using Asimov.Logger;
     using System.Threading.Tasks;
-    using App.Core;
-    using App.Core.Configuration;
-    using App.Core.Utilities;
+    using Torritix.App.Core;
+    using Torritix.App.Core.Configuration;
+    using Torritix.App.Core.Utilities;
     using GUI.Core.Converters;
     using GUI.Core.Constants;
     using Asimov.Configuration;
-    using App.Core.ServiceAccessor;
-    using GUI.Core.Events;
+    using Torritix.App.Core.ServiceAccessor;
     using Interface;
     using Asimov.Configuration.Provider;
     using Asimov.Configuration.Storage;
@@ -33,7 +32,6 @@ namespace Torritix.DU.ViewModels {
     using System.ComponentModel;
     using Asimov.UpdateClient;
     using System.Diagnostics;
-    using Clarity.ViewModelLocator;
     using Asimov.Utilities;
     using System.Runtime.InteropServices.WindowsRuntime;
     using System.Windows.Forms;
@@ -1099,7 +1097,7 @@ namespace Torritix.DU.ViewModels {
             UpdatesApplyRequest operationRequest = null;
 
             try {
-                new InstanceHandler(App.AppInfo).ExecuteClient(delegate (UpdateClient.UpdateClient T) {
+                new InstanceHandler(App.AppInfo).ExecuteClient(delegate (UpdateClient T) {
 
                     operationRequest = T.GetCurrentOperationRequest() as UpdatesApplyRequest;
                 },false);
@@ -1393,7 +1391,7 @@ namespace Torritix.DU.ViewModels {
                     }
                 }
 
-                using ( UpdateClient.UpdateClient updateClient = new UpdateClient.UpdateClient( App.AppInfo ) ) {
+                using ( UpdateClient updateClient = new UpdateClient( App.AppInfo ) ) {
 
                     await updateClient.MonitorCurrentOperationProgressAsync<OperationResult>( progressReporter, CancellationToken.None ).ConfigureAwait( false );
                 }

@@ -1,5 +1,4 @@
 using Torritix.Asimov.UserSettings.Configuration;
-using Torritix.GUI.Core;
 using Torritix.GUI.Core.Constants;
 using System;
 using System.Collections.Generic;

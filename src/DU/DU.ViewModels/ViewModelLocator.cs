@@ -1,5 +1,5 @@
 using Torritix.DU.ViewModels.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Reflection;

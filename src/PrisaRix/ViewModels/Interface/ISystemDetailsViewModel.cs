@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
-using Torritix.Asimov.Core.Interface;
 using Torritix.GUI.Core.Extensions;
 
 namespace Torritix.DU.ViewModels.Interface

@@ -9,7 +9,6 @@ using Torritix.Asimov.UpdateClient;
 using Torritix.Clarity.MVVM;
 using Torritix.DU.ViewModels.Interface;
 using Torritix.DU.Views;
-using Torritix.DU.Views.Interface;
 using Torritix.GUI.Core.Constants;
 using UpdateResult = Torritix.DU.Extensions.UpdateResult;
 using Torritix.GUI.Core.Interop;
