@@ -2290,6 +2290,7 @@ namespace Torritix.DU.ViewModels {
                 foreach ( PrisaRixPackageInfo updateComponent in listUpdateComponent ) {
                     availableUpdates.Add( this.MapComponentInfo( updateComponent ) );
                 }
+                availableUpdates.ForEach( update => update.PrerequisiteFor = availableUpdates.Find( other => other.Dependency.Requires?.Contains( Guid.Parse( update.SoftwareComponent.Identifier ) ) == true ) );
 
                 return availableUpdates;
             }
@@ -2331,6 +2332,8 @@ namespace Torritix.DU.ViewModels {
                     RequiredBy = updateComponent.Dependencies?.RequiredBy,
                     Requires = updateComponent.Dependencies?.Requires
                 },
+                HasDependency = updateComponent.Dependencies?.RequiredBy?.Any() == true,
+                IsDependency = updateComponent.Dependencies?.Requires?.Any() == true,
                 IsDockUpdate = updateComponent.IsDockUpdate,
                 RequiresRebootToContinue = updateComponent.IsRebootRequiredToContinue,
                 IsInventoryComponent = updateComponent.IsInventoryComponent,

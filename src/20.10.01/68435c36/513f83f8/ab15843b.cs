@@ -546,7 +546,7 @@ namespace Torritix.DU.ViewModels
             App.IsRunningUnattended = false;
             try
             {
-                System.Diagnostics.Process.Start(FeedbackLinkUrl);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(FeedbackLinkUrl) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

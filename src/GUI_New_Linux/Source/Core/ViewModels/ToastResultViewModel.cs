@@ -197,7 +197,7 @@ namespace Torritix.DU.ViewModels
 
                 if ((applicableUpdates != null) && (applicableUpdates.PdkUpdates != null))
                 {
-                    UpdateView.Activity = ActivityState.NONE;
+                    UpdateView.Activity = ActivityState.Determine;
                     UpdateView.UpdatesFromService = applicableUpdates.PdkUpdates;
 
                     UpdateView.DetermineUpdates_Complete(App.Current.ViewModelLocator.UpdateViewModel.MapComponentInfoList(applicableUpdates.PdkUpdates));

@@ -375,7 +375,7 @@ namespace Torritix.DU.ViewModels
 
             try
             {
-                Process.Start(packageUrl);
+                Process.Start(new ProcessStartInfo(packageUrl) { UseShellExecute = true });
             }
             catch (Exception e)
             {
