@@ -161,12 +161,10 @@ namespace Torritix.Asimov.Update
     public class ExtendedApplicableUpdatesData : OperationResult
     {
         private readonly ScanReturnCodes _returnCode;
-        private readonly AuxiliaryScanCodes _auxiliaryCodes;
 
-        internal ExtendedApplicableUpdatesData(ScanReturnCodes returnCode, List<PrisaRixPackageInfo> updates, AuxiliaryScanCodes auxiliaryCodes = 0)
+        internal ExtendedApplicableUpdatesData(ScanReturnCodes returnCode, List<PrisaRixPackageInfo> updates)
         {
             _returnCode = returnCode;
-            _auxiliaryCodes = auxiliaryCodes;
             PdkUpdates = updates;
         }
 
@@ -199,10 +197,10 @@ namespace Torritix.Asimov.Update
             return _returnCode;
         }
 
-        /// <summary>Tells whether any of the flags was found.</summary>
+        /// <summary>Tells whether any of the flags was found; the stand-in service reads a local catalog and makes none of these checks.</summary>
         public bool TestAnyAuxiliaryFlags(AuxiliaryScanCodes flags)
         {
-            return (_auxiliaryCodes & flags) != 0;
+            return false;
         }
     }
 
