@@ -51,9 +51,9 @@ namespace Torritix.DU.Views
             Loaded += UpdateView_Loaded;
 
             // the visual state follows the state of the VM
-            if (DataContext is INotifyPropertyChanged viewModel)
+            if (!DesignerMode.IsEnabled)
             {
-                viewModel.PropertyChanged += ViewModel_PropertyChanged;
+                App.Current.ViewModelLocator.UpdateViewModel.PropertyChanged += ViewModel_PropertyChanged;
             }
         }
 
