@@ -60,7 +60,7 @@ namespace Torritix.Asimov.UpdateClient
             return new MemoryStream(Encoding.Unicode.GetBytes(UpdateService.LoadState().Element("LogEntries").ToString()));
         }
 
-        /// <summary>Asks the running operation to stop; it ends with UpdateOperationCancellationException.</summary>
+        /// <summary>Asks the running operation to stop: an install ends after the package being installed, the others with UpdateOperationCancellationException.</summary>
         public void CancelCurrentOperation()
         {
             UpdateService.Current?.Cancellation.Cancel();
@@ -78,7 +78,7 @@ namespace Torritix.Asimov.UpdateClient
             return UpdateService.Run("GetInventoryData", _appInfo, null, progress, cancelToken, UpdateService.CollectInventory);
         }
 
-        /// <summary>Checks the catalog for the packages that apply to the system.</summary>
+        /// <summary>Checks the catalog for the packages that apply to the system and are not installed yet.</summary>
         public Task<ExtendedApplicableUpdatesData> GetApplicableUpdatesDataAsync(CancellationToken cancelToken, IProgress<OperationProgress> progress,
             object catalogs = null, object filter = null, object inventory = null, object options = null)
         {
@@ -185,10 +185,17 @@ namespace Torritix.Asimov.UpdateClient
             {
                 packages = ReadCatalog();
             }
-            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is System.Xml.XmlException || exception is FormatException)
+            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException || exception is System.Xml.XmlException
+                || exception is FormatException || exception is ArgumentNullException)
             {
                 return new ExtendedApplicableUpdatesData(ExtendedApplicableUpdatesData.ScanReturnCodes.ALL_CATALOGS_FAILED, null);
             }
+
+            HashSet<string> installed = new HashSet<string>(LoadState().Element("LogEntries").Elements("LogEntry").Select(entry => entry.Element("data"))
+                .Where(data => data != null && ((string)data.Element("result") == nameof(ExtensibleApplyResultCode.SUCCESS)
+                    || (string)data.Element("result") == nameof(ExtensibleApplyResultCode.REBOOT_REQUIRED)))
+                .Select(data => (string)data.Element("releaseId") + " " + (string)data.Element("version")));
+            packages.RemoveAll(package => installed.Contains(package.ReleaseId + " " + package.VendorVersion));
 
             operation.Step(new OperationProgress { Stage = ProgressStage.Determining, Completion = 1f });
             SaveState(state => state.SetAttributeValue("lastCheck", DateTime.Now.ToString("o")));
@@ -222,32 +229,34 @@ namespace Torritix.Asimov.UpdateClient
             operation.Step(new OperationProgress { Stage = ProgressStage.InstallPrepare, Completion = 0.5f, TotalItem = packages.Count });
 
             ExtendedUpdatesApplyResult result = new ExtendedUpdatesApplyResult();
-            try
+            for (int index = 0; index < packages.Count; index++)
             {
-                for (int index = 0; index < packages.Count; index++)
+                PrisaRixPackageInfo package = packages[index];
+                operation.Report(new OperationProgress
                 {
-                    PrisaRixPackageInfo package = packages[index];
-                    operation.Step(new OperationProgress
-                    {
-                        Stage = ProgressStage.Installing,
-                        CurrentItem = index + 1,
-                        TotalItem = packages.Count,
-                        ItemName = package.Name,
-                        StageCompletion = (float)(index + 1) / packages.Count,
-                        Completion = 0.5f + 0.5f * (index + 1) / packages.Count
-                    });
-                    bool reboot = package.IsRebootRequiredToContinue || package.ComponentType == ComponentType.Bios;
-                    result.UpdateComponentApplyResultList.Add(new ExtensibleUpdateComponentApplyResult
-                    {
-                        Code = reboot ? ExtensibleApplyResultCode.REBOOT_REQUIRED : ExtensibleApplyResultCode.SUCCESS,
-                        UpdateComponent = package
-                    });
+                    Stage = ProgressStage.Installing,
+                    CurrentItem = index + 1,
+                    TotalItem = packages.Count,
+                    ItemName = package.Name,
+                    StageCompletion = (float)(index + 1) / packages.Count,
+                    Completion = 0.5f + 0.5f * (index + 1) / packages.Count
+                });
+                operation.Work();
+                bool reboot = package.IsRebootRequiredToContinue || package.ComponentType == ComponentType.Bios;
+                result.UpdateComponentApplyResultList.Add(new ExtensibleUpdateComponentApplyResult
+                {
+                    Code = reboot ? ExtensibleApplyResultCode.REBOOT_REQUIRED : ExtensibleApplyResultCode.SUCCESS,
+                    UpdateComponent = package
+                });
+
+                // A cancel while installing lets the package being installed finish and installs none of the rest.
+                if (operation.Cancellation.IsCancellationRequested)
+                {
+                    operation.Report(new OperationProgress { Stage = ProgressStage.Installing, IsCancellationRequested = true, CurrentItem = index + 1, TotalItem = packages.Count });
+                    break;
                 }
             }
-            finally
-            {
-                RecordApplied(operation.Owner, result.UpdateComponentApplyResultList);
-            }
+            RecordApplied(operation.Owner, result.UpdateComponentApplyResultList);
             return result;
         }
 
@@ -286,7 +295,7 @@ namespace Torritix.Asimov.UpdateClient
             inventory.OperatingSystem = new InventoryOperatingSystem
             {
                 Version = (string)os["Version"],
-                SpVersion = Convert.ToString(os["ServicePackMajorVersion"], CultureInfo.InvariantCulture),
+                SpVersion = Convert.ToInt32(os["ServicePackMajorVersion"], CultureInfo.InvariantCulture) > 0 ? Convert.ToString(os["ServicePackMajorVersion"], CultureInfo.InvariantCulture) : null,
                 Architecture = (string)os["OSArchitecture"]
             };
 
@@ -439,12 +448,24 @@ namespace Torritix.Asimov.UpdateClient
             internal void Step(OperationProgress progress)
             {
                 ThrowIfCanceled();
+                Report(progress);
+                Work();
+                ThrowIfCanceled();
+            }
+
+            /// <summary>Reports the progress to every listener.</summary>
+            internal void Report(OperationProgress progress)
+            {
                 lock (_listeners)
                 {
                     _listeners.ForEach(listener => listener.Report(progress));
                 }
+            }
+
+            /// <summary>Works for one step, or until cancellation is asked for.</summary>
+            internal void Work()
+            {
                 Cancellation.Token.WaitHandle.WaitOne(StepMilliseconds);
-                ThrowIfCanceled();
             }
         }
     }
