@@ -1,15 +1,23 @@
 // Stand-in for the Clarity MVVM view model base class.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Input;
 
 namespace Torritix.Clarity.MVVM
 {
     /// <summary>
-    /// Base of the view models: raises PropertyChanged when a property's value changes.
+    /// Base of the view models: raises PropertyChanged when a property's value changes, and has WPF
+    /// query the commands' enabled state again.
     /// </summary>
     public class ViewModel : INotifyPropertyChanged
     {
+        // Whether WPF runs in this process; without it (a test host) there are no commands to query.
+        private static readonly bool _isWpfLoaded = AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework");
+
         /// <summary>
         /// Raised after a property's value has changed.
         /// </summary>
@@ -38,7 +46,21 @@ namespace Torritix.Clarity.MVVM
             {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
             }
+            if (_isWpfLoaded)
+            {
+                RequeryCommands();
+            }
             return true;
+        }
+
+        /// <summary>
+        /// Has WPF query the commands again on the application's dispatcher, since CommandManager is per thread
+        /// and properties also change on worker threads.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RequeryCommands()
+        {
+            Application.Current?.Dispatcher.BeginInvoke(new Action(CommandManager.InvalidateRequerySuggested));
         }
     }
 }
