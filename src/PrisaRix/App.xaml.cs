@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
@@ -64,11 +65,28 @@ namespace Torritix.DU
         public static bool IsRunningUnattended { get; set; }
 
         /// <summary>
-        /// Whether a toast may be created: not while the main window is shown.
+        /// Whether a toast may be created: not while a main window of PrisaRix is shown, in this process
+        /// or in another process of the same program.
         /// </summary>
         public static bool CanCreateToast()
         {
-            return !(Current.MainWindow is MainWindow && Current.MainWindow.IsVisible);
+            if (Current.MainWindow is MainWindow && Current.MainWindow.IsVisible)
+            {
+                return false;
+            }
+
+            using (Process current = Process.GetCurrentProcess())
+            {
+                Process[] others = Process.GetProcessesByName(current.ProcessName);
+                try
+                {
+                    return !others.Any(other => other.Id != current.Id && other.MainWindowHandle != IntPtr.Zero);
+                }
+                finally
+                {
+                    Array.ForEach(others, other => other.Dispose());
+                }
+            }
         }
 
         /// <summary>
