@@ -59,5 +59,17 @@ namespace Torritix.DU.Views
                 _logger.Error("Exception Occurred.", ex);
             }
         }
+
+        private void btnUpdateHistory_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                new UpdateHistoryView { DataContext = ((SideBarViewModel)App.Current.ViewModelLocator.SideBarViewModel).GetHistory() }.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Exception Occurred.", ex);
+            }
+        }
     }
 }
