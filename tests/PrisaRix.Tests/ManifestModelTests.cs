@@ -53,6 +53,31 @@ namespace Torritix.DU.Tests
         }
 
         [Fact]
+        public void CDataStringReadsPastAnEmptyElement()
+        {
+            var reader = XmlReader.Create(new StringReader("<Name><Display lang=\"fr\" /><Next /></Name>"));
+            reader.ReadToDescendant("Display");
+            var display = new CDataString();
+
+            display.ReadXml(reader);
+
+            Assert.Equal("fr", display.Language);
+            Assert.Equal("Next", reader.LocalName);
+        }
+
+        [Fact]
+        public void CDataStringEqualsItsValue()
+        {
+            var display = new CDataString("BIOS");
+
+            Assert.True(display.Equals("BIOS"));
+            Assert.True(display.Equals(new CDataString("BIOS")));
+            Assert.False(display.Equals(new CDataString("Driver")));
+            Assert.False(display.Equals(new CDataString("BIOS", "fr")));
+            Assert.False(display.Equals(1));
+        }
+
+        [Fact]
         public void ComponentsSortByReleaseId()
         {
             var components = new List<SoftwareComponent>

@@ -31,6 +31,10 @@ namespace Torritix.DU.Extensions
             {
                 Value = reader.ReadElementContentAsString() ?? string.Empty;
             }
+            else
+            {
+                reader.Read();
+            }
         }
         
         public void WriteXml(XmlWriter writer)
@@ -58,7 +62,13 @@ namespace Torritix.DU.Extensions
 
         public override bool Equals(object obj)
         {
-            return Value == (string)obj;
+            CDataString other = obj as CDataString;
+            if (other != null)
+            {
+                return Value == other.Value && Language == other.Language;
+            }
+
+            return obj is string && Value == (string)obj;
         }
 
         public override int GetHashCode()
