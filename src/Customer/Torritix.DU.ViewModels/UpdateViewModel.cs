@@ -2198,12 +2198,12 @@ namespace Torritix.DU.ViewModels {
                     }
                 }
 
-                if ( App.Current.AvailableUpdates.Count( update => update.RequiresPowerAdapter == true ) > 0  && 
+                if ( AvailableUpdates.Count( update => update.RequiresPowerAdapter == true ) > 0  && 
                     this.IsSystemPowerAdapterConnected == false ) { 
                     this.PowerAdapterMessage = ResourceLookUps.LoadResource< string >( "localPowerAdapterWarning", App.Current );
                 }
 
-                if (App.Current.AvailableUpdates.Count(update => (update.RequiresPowerAdapter == true && update.IsSelected == true)) > 0 &&
+                if (AvailableUpdates.Count(update => (update.RequiresPowerAdapter == true && update.IsSelected == true)) > 0 &&
                      this.IsSystemPowerAdapterConnected == true) {
                     this.PeripheralConnectionMessage = (string)App.Current.FindResource("localPeripheralConnectionWarningMessage");
                 }
@@ -2246,7 +2246,7 @@ namespace Torritix.DU.ViewModels {
                 return;
             }
 
-            if ( AvailableUpdates.Any( x => x.Info.UpdateType == ComponentUpdateType.Bios && x.IsSelected == true ) && IsBitLockerEnabled == true && IsAutomaticallySuspendBitLockerEnabled == true ) {
+            if ( availableUpdates.Any( x => x.Info.UpdateType == ComponentUpdateType.Bios && x.IsSelected == true ) && IsBitLockerEnabled == true && IsAutomaticallySuspendBitLockerEnabled == true ) {
                 AutoRestartOptionLockedMessage = ResourceLookUps.LoadResource<string>( "localAutoRestartOptionLockedDueToBitLockerWarningMessage", App.Current );
             }
         }
@@ -2816,8 +2816,8 @@ namespace Torritix.DU.ViewModels {
             UpdateComponentViewModel.IsPowerAdapterConnected = IsSystemPowerAdapterConnected;
 
             if ( AvailableUpdates != null ) {
-                if ( State.Equals( "Maintenance_Update_Downloading" ) || State.Equals( "Maintenance_Update_Installing" ) ) {
-                    if ( App.Current.AvailableUpdates.Count( update => ( update.RequiresPowerAdapter == true && update.IsSelected == true ) ) > 0 && this.IsSystemPowerAdapterConnected == false ) {
+                if ( State == GUIUpdateProcessState.DownloadingUpdate || State == GUIUpdateProcessState.InstallingUpdates ) {
+                    if ( AvailableUpdates.Count( update => ( update.RequiresPowerAdapter == true && update.IsSelected == true ) ) > 0 && this.IsSystemPowerAdapterConnected == false ) {
                         new InstanceHandler( App.AppInfo ).ExecuteClient( T => {
                             T.CancelCurrentOperation();
                         }, false );
@@ -2836,7 +2836,7 @@ namespace Torritix.DU.ViewModels {
             UpdateComponentViewModel.IsBitLockerEnabled = IsBitLockerEnabled = BitLocker.IsBitLockerEnabled();
 
             if ( AvailableUpdates != null ) {
-                if ( State.Equals( "Maintenance_Update_Downloading" ) || State.Equals( "Maintenance_Update_Installing" ) ) {
+                if ( State == GUIUpdateProcessState.DownloadingUpdate || State == GUIUpdateProcessState.InstallingUpdates ) {
                     if ( AvailableUpdates.Count( update => ( update.AffectsBitLocker == true ) ) > 0 ) {
                         if ( ( IsBitLockerOperationInProgress || IsBitLockerEnabled )   ) {
                             new InstanceHandler( App.AppInfo ).ExecuteClient( T => {
