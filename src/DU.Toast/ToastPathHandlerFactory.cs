@@ -68,8 +68,8 @@ namespace Torritix.DU.Toast
                         {
                             toastName = "PrescribedUpdateScheduledSystemReboot";
                             _logger.Info("PrescribedUpdateScheduledSystemReboot toast notification shown");
-                            var PrescribedUpdateScheduledSystemRebootToast = new PrescribedUpdateScheduledSystemRebootToast(App.AppInfo.Name, ((DateTime)ServiceCfg.PrescribedUpdateRebootPending).AddMinutes(60));
-                            PrescribedUpdateScheduledSystemRebootToast.Show();
+                            var prescribedUpdateScheduledSystemRebootToast = new PrescribedUpdateScheduledSystemRebootToast(App.AppInfo.Name, ServiceCfg.PrescribedUpdateRebootPending.AddMinutes(60));
+                            prescribedUpdateScheduledSystemRebootToast.Show();
                         }
                     }
                     else

@@ -40,7 +40,7 @@ namespace Torritix.DU.ViewModels
 
         public string MainWindowState
         {
-            get { return _windowState.ToString(); }
+            get { return _windowState; }
             set
             {
                 SetProperty(ref _windowState, value, "MainWindowState");
@@ -80,9 +80,9 @@ namespace Torritix.DU.ViewModels
                     {
                         Application.Current.Shutdown(2);
                     }
-                    catch (Exception exception3)
+                    catch (Exception exception)
                     {
-                        _logger.Error("Application Error exception", exception3);
+                        _logger.Error("Application Error exception", exception);
                     }
                 }
             }

@@ -33,10 +33,10 @@ namespace Torritix.DU.ViewModels
 
         private DelegateCommand<Torritix_Window> _exportCmd;
 
-        private ListSortDirection _sortDirection = (ListSortDirection)DUCfg.SystemDetailsSortDirection;
+        private ListSortDirection _sortDirection = DUCfg.SystemDetailsSortDirection;
         private List<SystemDetailsEntryItem> _sysDetailsList;
 
-        private string _sortValue = (string)DUCfg.SystemDetailsSortColumn;
+        private string _sortValue = DUCfg.SystemDetailsSortColumn;
 
         public ICommand ExportCommand
         {
@@ -245,10 +245,10 @@ namespace Torritix.DU.ViewModels
                     {
                         if (currentDevice is InventoryPciDevice)
                         {
-                            var pciEvice = currentDevice as InventoryPciDevice;
+                            var pciDevice = currentDevice as InventoryPciDevice;
                             SystemDetailsEntryItem deviceInfo;
-                            UpdateDeviceDetailsInfo(pciEvice, out deviceInfo);
-                            deviceInfo.Device = pciEvice.DeviceId;
+                            UpdateDeviceDetailsInfo(pciDevice, out deviceInfo);
+                            deviceInfo.Device = pciDevice.DeviceId;
                             sysDetailsList.Add(deviceInfo);
                         }
                         else if (currentDevice is InventoryAcpiPnpDevice)
@@ -420,8 +420,6 @@ namespace Torritix.DU.ViewModels
                 try
                 {
                     ExportInventory(saveFileDialog.FileName);
-                    
-                    string tempString = (string)Application.Current.FindResource("localSysDetailsExport");
                 }
 
                 catch (Exception ex)

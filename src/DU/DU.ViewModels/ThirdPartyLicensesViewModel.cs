@@ -13,9 +13,9 @@ namespace Torritix.DU.ViewModels
         {
             get
             {
-                var _assembly = Assembly.GetExecutingAssembly();
-                var resourceNamespace = _assembly.EntryPoint.DeclaringType.Namespace;
-                using (var stream = _assembly
+                var assembly = Assembly.GetExecutingAssembly();
+                var resourceNamespace = assembly.EntryPoint.DeclaringType.Namespace;
+                using (var stream = assembly
                          .GetManifestResourceStream($"{resourceNamespace}.Resources.TextFiles.ThirdPartyLicenses.txt"))
                 using (var reader = new StreamReader(stream))
                 {

@@ -179,7 +179,7 @@ namespace Torritix.DU.ViewModels
             try
             {
                 CancellationToken determineUpdateCancelToken = default(CancellationToken);
-                IUpdateViewModel UpdateView = App.Current.ViewModelLocator.UpdateViewModel;
+                IUpdateViewModel updateViewModel = App.Current.ViewModelLocator.UpdateViewModel;
                 ExtendedApplicableUpdatesData applicableUpdates = null;
 
                 Progress<OperationProgress> determineUpdateProgress = new Progress<OperationProgress>();
@@ -197,12 +197,12 @@ namespace Torritix.DU.ViewModels
 
                 if ((applicableUpdates != null) && (applicableUpdates.PdkUpdates != null))
                 {
-                    UpdateView.Activity = ActivityState.Determine;
-                    UpdateView.UpdatesFromService = applicableUpdates.PdkUpdates;
+                    updateViewModel.Activity = ActivityState.Determine;
+                    updateViewModel.UpdatesFromService = applicableUpdates.PdkUpdates;
 
-                    UpdateView.DetermineUpdates_Complete(App.Current.ViewModelLocator.UpdateViewModel.MapComponentInfoList(applicableUpdates.PdkUpdates));
+                    updateViewModel.DetermineUpdates_Complete(App.Current.ViewModelLocator.UpdateViewModel.MapComponentInfoList(applicableUpdates.PdkUpdates));
 
-                    var availableUpdates = UpdateView.AvailableUpdates.ToComponentInfo();
+                    var availableUpdates = updateViewModel.AvailableUpdates.ToComponentInfo();
                     availableUpdates.ForEach(update => filteredUpdates.Add(applicableUpdates.PdkUpdates.Find(serviceUpdate => (update.SoftwareComponent.Identifier == serviceUpdate.Identifier.ToString()))));
                 }
                 _availableUpdates = filteredUpdates;

@@ -854,7 +854,7 @@ namespace Torritix.DU.ViewModels {
         /// Default Constructor
         /// </summary>
         public UpdateViewModel() {
-            _isAutomaticallySuspendBitLockerEnabled = ( bool ) Settings.General.SuspendBitLocker;
+            _isAutomaticallySuspendBitLockerEnabled = Settings.General.SuspendBitLocker;
 
             InitializePowerStateChangeEventHandler();
 
@@ -958,7 +958,7 @@ namespace Torritix.DU.ViewModels {
                     if (showAddPrescribedMessage != DateTime.MinValue) {
                         if ((DateTime.Now.Subtract(showAddPrescribedMessage).TotalMinutes) < remindMeLaterDefineValue ){
                             DateTime reminderTime = showAddPrescribedMessage.AddMinutes(remindMeLaterDefineValue);
-                            WarningMessage = string.Format((string)App.Current.FindResource("localSystemRestartRequireForPrescribedUpdatedNote"), (object)reminderTime);
+                            WarningMessage = string.Format((string)App.Current.FindResource("localSystemRestartRequireForPrescribedUpdatedNote"), reminderTime);
                         }
                         else {
                             WarningMessage = ( string ) App.Current.FindResource( "localSystemRestartRequiredNote" );
@@ -1019,7 +1019,6 @@ namespace Torritix.DU.ViewModels {
         private void ContinueUiExperienceOfOperationIfApplicable() {
             try {
                 ServiceStateMonitor monitor = StateMonitorFactory.GetInstance();
-                ServiceStateMonitor.ServiceStates currentState = monitor.CurrentServiceState;
 
                 if ( "GetApplicableUpdatesData".Equals( monitor.OperationName ) ) {
                     if (monitor.ProgressCancelRequested ) {
@@ -1282,7 +1281,7 @@ namespace Torritix.DU.ViewModels {
 
                     if (DockIsChecked && RecommendedList.Any(update => update.Info.IsDockUpdate))
                     {
-                        foreach (var update in RecommendedList.Where(swb => DockIsChecked).Where(swb => swb.Info.IsDockUpdate))
+                        foreach (var update in RecommendedList.Where(item => DockIsChecked).Where(item => item.Info.IsDockUpdate))
                         {
                             update.IsSelected = true;
                             update.IsUpdateEnabled = true;
@@ -1433,7 +1432,6 @@ namespace Torritix.DU.ViewModels {
         }        
 
         protected void UpdateProgress( OperationProgress operationProgress, bool isMainView ) {
-            ServiceStateMonitor monitor = StateMonitorFactory.GetInstance();
             switch ( operationProgress.Stage ) {
                 case ProgressStage.Initializing:
                     this.Activity = ActivityState.Initializing;
@@ -1581,7 +1579,6 @@ namespace Torritix.DU.ViewModels {
                 _cancelInProgress = false;
                 WarningMessage = string.Empty;
 
-                string checkingForUpdatesText = (string)App.Current.FindResource("localCheckingForUpdates");
                 await GetApplicableUpdates();
             }
             catch ( Exception ex ) {
@@ -1824,7 +1821,7 @@ namespace Torritix.DU.ViewModels {
                 }
 
                 if ( (WindowState)DUCfg.DefaultWindowState == WindowState.Minimized ) {
-                    if ( App.IsRunningUnattended && (Constants.AutomationModes)Settings.Schedule.AutomationMode == Constants.AutomationModes.Full ) {
+                    if ( App.IsRunningUnattended && Settings.Schedule.AutomationMode == Constants.AutomationModes.Full ) {
                         if ( count == 0 ) {
                             _uiDispatcher.Invoke( () => App.Current.Shutdown( ( int ) appReturnCode ) );
                         }
@@ -1836,8 +1833,8 @@ namespace Torritix.DU.ViewModels {
                 
                 Activity = ActivityState.Invalid;
             }
-            catch ( Exception Error ) {
-                _logger.Error( "Exception Occurred.", Error );
+            catch ( Exception exception ) {
+                _logger.Error( "Exception Occurred.", exception );
             }
         }
 
@@ -1965,8 +1962,8 @@ namespace Torritix.DU.ViewModels {
 
             DateTime showAddPrescribedMessage = ServiceCfg.PrescribedUpdateRebootPending;
             int remindMeLaterDefineValue = (int)Enum.GetValues(typeof(PrescribedRemindMeLaterInterval)).GetValue(Enum.GetValues(typeof(PrescribedRemindMeLaterInterval)).Length - 1) + 1;
-            if ( this._isRestartRequired && ( bool ) this.AutoRestart ) {
-                int autoRestartTime = ( int ) ( Constants.RebootWaitOption ) Settings.Schedule.RebootWait;
+            if ( this._isRestartRequired && this.AutoRestart ) {
+                int autoRestartTime = ( int ) Settings.Schedule.RebootWait;
                 _restartAfterTime = DateTime.Now.AddMinutes( autoRestartTime );
                 this.AutoRestartMessage = string.Format( ( string ) App.Current.FindResource( "localNumAutomaticRebootMinutes" ), autoRestartTime );
                 _timerRestartCountdown = new System.Threading.Timer( SystemRestartCountDown, null, 30000, 30000 );
@@ -1974,7 +1971,7 @@ namespace Torritix.DU.ViewModels {
             else if (this._isRestartRequired && showAddPrescribedMessage != DateTime.MinValue) {
                 if ((DateTime.Now.Subtract(showAddPrescribedMessage).TotalMinutes) < remindMeLaterDefineValue ){
                     DateTime reminderTime = showAddPrescribedMessage.AddMinutes(remindMeLaterDefineValue);
-                    PrescribedUpdateRebootMessage = string.Format((string)App.Current.FindResource("localSystemAutoRebootMessage"), (object)reminderTime);
+                    PrescribedUpdateRebootMessage = string.Format((string)App.Current.FindResource("localSystemAutoRebootMessage"), reminderTime);
                 }
             }
 
@@ -2016,8 +2013,8 @@ namespace Torritix.DU.ViewModels {
 
                 _cancelInProgress = true;
             }
-            catch ( Exception Error ) {
-                _logger.Info( "Exception Occurred.", Error );
+            catch ( Exception exception ) {
+                _logger.Info( "Exception Occurred.", exception );
             }
         }
 
@@ -2062,7 +2059,7 @@ namespace Torritix.DU.ViewModels {
                     update.IsSelected = false;
                 } );
 
-                foreach ( var update in RecommendedList.Where( swb => DockIsChecked ).Where( swb => swb.Info.IsDockUpdate ) ) {
+                foreach ( var update in RecommendedList.Where( item => DockIsChecked ).Where( item => item.Info.IsDockUpdate ) ) {
                     update.IsSelected = true;
                 }
             }
@@ -2126,7 +2123,7 @@ namespace Torritix.DU.ViewModels {
                     DockIsEnabled = false;
                 }
 
-                CriticalIsVisible = ( bool ) Settings.UpdateFilter.RecommendedLevel.IsCriticalUpdatesSelected;
+                CriticalIsVisible = Settings.UpdateFilter.RecommendedLevel.IsCriticalUpdatesSelected;
                 List<UpdateComponentViewModel> updates = GetUpdates( AvailableUpdates, ComponentUrgencyType.Critical );
                 if ( DockIsChecked && updates.Any( x => x.HasDependency || x.IsDependency || x.Info.IsDockUpdate ) ) {
                     CriticalIsVisible = true;
@@ -2139,7 +2136,7 @@ namespace Torritix.DU.ViewModels {
                     CriticalIsEnabled = updates.Count > 0;
                 }
 
-                SecurityIsVisible = ( bool ) Settings.UpdateFilter.RecommendedLevel.IsSecurityUpdatesSelected;
+                SecurityIsVisible = Settings.UpdateFilter.RecommendedLevel.IsSecurityUpdatesSelected;
                 updates = GetUpdates( AvailableUpdates, ComponentUrgencyType.Security );
                 if ( DockIsChecked && updates.Any( x => x.HasDependency || x.IsDependency || x.Info.IsDockUpdate ) ) {
                     SecurityIsVisible = true;
@@ -2152,7 +2149,7 @@ namespace Torritix.DU.ViewModels {
                     SecurityIsEnabled = updates.Count > 0;
                 }
 
-                RecommendedIsVisible = ( bool ) Settings.UpdateFilter.RecommendedLevel.IsRecommendedUpdatesSelected;
+                RecommendedIsVisible = Settings.UpdateFilter.RecommendedLevel.IsRecommendedUpdatesSelected;
                 updates = GetUpdates( AvailableUpdates, ComponentUrgencyType.Recommended );
                 if ( DockIsChecked && updates.Any( x => x.HasDependency || x.IsDependency || x.Info.IsDockUpdate ) ) {
                     RecommendedIsVisible = true;
@@ -2175,7 +2172,7 @@ namespace Torritix.DU.ViewModels {
                     }
                 }
 
-                OptionalIsVisible = ( bool ) Settings.UpdateFilter.RecommendedLevel.IsOptionalUpdatesSelected;
+                OptionalIsVisible = Settings.UpdateFilter.RecommendedLevel.IsOptionalUpdatesSelected;
                 updates = GetUpdates( AvailableUpdates, ComponentUrgencyType.Optional );
                 if ( DockIsChecked && updates.Any( x => x.HasDependency || x.IsDependency || x.Info.IsDockUpdate ) ) {
                     OptionalIsVisible = true;
@@ -2312,15 +2309,15 @@ namespace Torritix.DU.ViewModels {
                 ReleaseDate = updateComponent.ReleaseDate,
                 Criticality = new ComponentValue {
                     Display = ( CDataString ) updateComponent.Criticality.ToString(),
-                    Value = ( ( int ) updateComponent.Criticality ).ToString()
+                    Value = updateComponent.Criticality.ToString()
                 },
                 ComponentType = new ComponentValue {
                     Display = ( CDataString ) updateComponent.ComponentType.Name,
-                    Value = ( string ) updateComponent.ComponentType.Value
+                    Value = updateComponent.ComponentType.Value
                 },
                 Category = new ComponentValue {
                     Display = ( CDataString ) updateComponent.Category.Name,
-                    Value = ( string ) updateComponent.Category.Value
+                    Value = updateComponent.Category.Value
                 },
                 FilePath = updateComponent.File,
                 Size = Convert.ToInt64( updateComponent.FileSize ),
@@ -2550,8 +2547,6 @@ namespace Torritix.DU.ViewModels {
                     _numberOfInstallUpdates = updatesToInstall.Count;
 
                     progress.ProgressChanged += ( sender, status ) => {
-                        float stageCompletion = status.StageCompletion;
-
                         if ( status.IsCancellationRequested || status.IsFaulted ) {
                             if ( status.IsCancellationRequested && !status.IsCanceled && status.Stage == ProgressStage.Installing ) {
                                 int totalUpdates = status.TotalItem;
@@ -2604,7 +2599,7 @@ namespace Torritix.DU.ViewModels {
                     } else {
                          await ih.ExecuteClientTask(T => {
                             applyUpdates = T.ApplyUpdatesAsync( updatesToInstall, tokenSource.Token, this.AutoRestart, progress )
-                                .Result as ExtendedUpdatesApplyResult;
+                                .Result;
                         }, true );
                     }
 
