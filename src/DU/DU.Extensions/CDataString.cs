@@ -73,7 +73,7 @@ namespace Torritix.DU.Extensions
 
         public override int GetHashCode()
         {
-            return Value.GetHashCode() + Language.GetHashCode();
+            return (Value?.GetHashCode() ?? 0) + (Language?.GetHashCode() ?? 0);
         }
     }
 }

@@ -31,14 +31,11 @@ namespace Torritix.DU.Extensions
                 try
                 { 
                     _worker.Abort();
+                    cancelled = true;
                 }
                 catch (Exception x)
                 {
                     _logger.Info("Exception Occurred", x);
-                }
-                finally
-                {
-                    cancelled = true;
                 }
             }
 

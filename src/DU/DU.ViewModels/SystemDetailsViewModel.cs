@@ -21,6 +21,7 @@ using Torritix.Clarity.Controls;
 using Torritix.Clarity.MVVM;
 using Torritix.DU.ViewModels.Interface;
 using Torritix.GUI.Core.Extensions;
+using Torritix.GUI.Core.Constants;
 using Microsoft.Win32;
 
 namespace Torritix.DU.ViewModels
@@ -426,6 +427,7 @@ namespace Torritix.DU.ViewModels
                 {
                     ex.Data.Add("TargetFile", saveFileDialog.FileName);
                     _logger.Error("Exception Occurred.", ex);
+                    App.Current.ViewModelLocator.MainViewModel.ApplicationError(ApplicationErrorType.ApplicationError, true);
                 }
             }
 
@@ -450,6 +452,7 @@ namespace Torritix.DU.ViewModels
             catch (Exception ex)
             {
                 _logger.Error("Exception Occurred.", ex);
+                throw;
             }
         }
 

@@ -369,7 +369,7 @@ namespace Torritix.DU.ViewModels
 
             string[] parts = CultureInfo.CurrentCulture.Name.Split('-');
             var currentLanguage = parts[0]; // en
-            var currentRegion = parts[1]; // US
+            var currentRegion = parts.Length > 1 ? parts[1] : string.Empty; // US
 
             packageUrl = string.Format(CommonCfg.TorritixSupportInfoUrl, id, currentLanguage, currentRegion); 
 

@@ -1672,6 +1672,7 @@ namespace Torritix.DU.ViewModels {
         private void SystemRestartCountDown( object state = null) {
             try {
                 if ( DateTime.Now > _restartAfterTime ) {
+                    _timerRestartCountdown.Dispose();
                     DoSystemRestart();
                 }
                 else {
@@ -1740,7 +1741,7 @@ namespace Torritix.DU.ViewModels {
         /// Cancel the current maintenance operation
         /// </summary>
         private async void CancelMaintenanceOperation() {
-            _cancelInProgress = true;
+            DoCancelMaintenanceOperation();
             await new InstanceHandler(App.AppInfo).ExecuteClientTask(T => {
                 T.CancelCurrentOperation();
             }, false);
@@ -1966,6 +1967,7 @@ namespace Torritix.DU.ViewModels {
                 int autoRestartTime = ( int ) Settings.Schedule.RebootWait;
                 _restartAfterTime = DateTime.Now.AddMinutes( autoRestartTime );
                 this.AutoRestartMessage = string.Format( ( string ) App.Current.FindResource( "localNumAutomaticRebootMinutes" ), autoRestartTime );
+                _timerRestartCountdown?.Dispose();
                 _timerRestartCountdown = new System.Threading.Timer( SystemRestartCountDown, null, 30000, 30000 );
             }
             else if (this._isRestartRequired && showAddPrescribedMessage != DateTime.MinValue) {
