@@ -36,6 +36,7 @@ namespace Torritix.DU
             catch (Exception ex)
             {
                 _logger.Error("Error Occurred.", ex);
+                throw;
             }
         }
 
